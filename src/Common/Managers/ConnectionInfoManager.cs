@@ -1,0 +1,5 @@
+namespace Common.Managers {
+	public class ConnectionInfoManager : Manager {
+		public string gameName;
+	}
+}

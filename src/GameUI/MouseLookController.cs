@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace GameUI
+{
+	public class MouseLookController : MonoBehaviour
+	{
+		public SimpleRepeatButton cameraButton;
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace GameUI
+{
+	public class SimpleRepeatButton : MonoBehaviour
+	{
+		public bool pressed;
+	}
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+namespace Gameplay
+{
+	public class ArmedPlayer : MonoBehaviour
+	{
+		public ShipCannonGroup[] weapons;
+
+		public void OnVehicleEnter(Ship ship)
+		{
+			weapons = ship.weapons;
+		}
+	}
+}
