@@ -33,7 +33,7 @@ public static class Example {
 			cannons.AddComponent<ShipCannonGroup>().enabled = false;
 		}
 		Ship ship = shipObject.AddComponent<Ship>();
-		player.AddComponent<VehicleHoverAction>().hoveredVehicle = ship; // what the raycast hits
+		player.AddComponent<VehicleHoverAction>().hoveredVehicle = ship;
 		return (player, ship);
 	}
 

@@ -63,7 +63,6 @@ namespace UnityEngine.Purchasing {
 		}
 	}
 
-	// The store, with its prices and the receipt it issued for each product.
 	public class Store : IStoreController, IExtensionProvider, IAppleExtensions {
 		public static Dictionary<string, string> prices = new();
 		public static bool takesPayment; // false: only a test sets it

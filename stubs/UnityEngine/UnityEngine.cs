@@ -17,9 +17,8 @@ namespace UnityEngine {
 		public static void Destroy(Object obj) {
 			(obj as Component)?.gameObject.components.Remove((Component)obj);
 			if (obj is GameObject gameObject) {
-				gameObject.transform.SetParent(null);
 				GameObject.scene.Remove(gameObject);
-				gameObject.transform.children.ToList().ForEach(child => Destroy(child.gameObject));
+				gameObject.transform.children.ForEach(child => Destroy(child.gameObject));
 			}
 		}
 	}
@@ -145,7 +144,7 @@ namespace UnityEngine {
 	public enum RuntimePlatform { OSXPlayer, IPhonePlayer, LinuxPlayer }
 
 	public static class Application {
-		public static RuntimePlatform platform = RuntimePlatform.LinuxPlayer; // this machine's
+		public static RuntimePlatform platform = RuntimePlatform.LinuxPlayer;
 		public static string bundleIdentifier = "program";
 	}
 }

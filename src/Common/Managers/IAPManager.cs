@@ -9,9 +9,9 @@ namespace Common.Managers {
 
 	public class IAPManager : AbstractIAPManager {
 		protected override List<IAPProductInfo> ConstructIAPProducts() {
-			return productsList ?? new List<IAPProductInfo> {
-				new IAPProductInfo { ID = "coins", TYPE = ProductType.Consumable },
-				new IAPProductInfo { ID = "noads", TYPE = ProductType.NonConsumable }
+			return productsList ?? new() {
+				new() { ID = "coins", TYPE = ProductType.Consumable },
+				new() { ID = "noads", TYPE = ProductType.NonConsumable }
 			};
 		}
 
