@@ -50,6 +50,10 @@ public class Ship : Boat
 	private IEnumerator ActivateAfter(float s)
 	{
 		yield return new WaitForSeconds(s);
+		if (freeCamera == null)
+		{
+			yield break;
+		}
 		SurvivalGameplayState survival = Manager.Get<StateMachineManager>().currentState as SurvivalGameplayState;
 		survival.EnableDigAndAdd(false);
 		survival.EnteredVehicle(this);
@@ -121,11 +125,11 @@ public class Ship : Boat
 		{
 			Uniblocks.CameraEventsSender componentInParent = player.GetComponentInParent<Uniblocks.CameraEventsSender>();
 			componentInParent.GetHoverAction<Uniblocks.VehicleHoverAction>().OnVehicleUse();
+			// Subtracting maxHp leaves hp at or below zero whatever it was: hp 70, maxHp 100 gives
+			// -30.
+			player.GetComponent<Health>().hp -= player.GetComponent<Health>().maxHp;
 		}
 		UnityEngine.Object.Destroy(health.gameObject);
-		// Subtracting maxHp leaves hp at or below zero whatever it was: hp 70, maxHp 100 gives
-		// -30.
-		player.GetComponent<Health>().hp -= player.GetComponent<Health>().maxHp;
 	}
 
 	protected override void FixedUpdate()

@@ -82,10 +82,14 @@ public class GameTests {
 		UseVehicle();
 		Run(1);
 		UseVehicle();
+		UseVehicle();
+		UseVehicle();
+		Run(1);
 		Assert.DoesNotContain(false, OnFoot());
 		camera.position = new Vector3();
+		ship.GetComponent<Health>().hp = 0f;
 		Run(0.125f);
-		Assert.Equal(0f, camera.position.y);
+		Assert.Equal((0f, 100f), (camera.position.y, player.GetComponent<Health>().hp));
 	}
 
 	[Fact]
