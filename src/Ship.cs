@@ -72,7 +72,7 @@ public class Ship : Boat
 		base.StopUsing();
 		// Needs the parent recorded in CreateCamera, so VehicleActivate must have run first.
 		cameraFollower.transform.SetParent(oldCameraParent);
-		UnityEngine.Object.Destroy(cameraFollower.GetComponent<SmoothFollow2>());
+		Destroy(cameraFollower.GetComponent<SmoothFollow2>());
 		cameraFollower.GetComponent<Animator>().enabled = true;
 		// Clearing this stops Update and FixedUpdate from driving the camera.
 		freeCamera = null;
@@ -95,7 +95,7 @@ public class Ship : Boat
 		cameraFollower.GetComponent<Animator>().enabled = false;
 		oldCameraParent = cameraFollower.transform.parent;
 		GameUI.SimpleRepeatButton cameraButton = player.GetComponentInChildren<GameUI.MouseLookController>().cameraButton;
-		freeCamera = new FreeRotationFollowCamera(cameraConfig, base.transform, cameraFollower.transform, cameraButton);
+		freeCamera = new FreeRotationFollowCamera(cameraConfig, transform, cameraFollower.transform, cameraButton);
 		SetVehicleFov();
 	}
 
@@ -129,7 +129,7 @@ public class Ship : Boat
 			// -30.
 			player.GetComponent<Health>().hp -= player.GetComponent<Health>().maxHp;
 		}
-		UnityEngine.Object.Destroy(health.gameObject);
+		Destroy(health.gameObject);
 	}
 
 	protected override void FixedUpdate()
