@@ -123,8 +123,7 @@ public class Ship : Boat
 		// someone is aboard.
 		if (GetComponentInChildren<Uniblocks.PlayerMovement>() != null)
 		{
-			Uniblocks.CameraEventsSender componentInParent = player.GetComponentInParent<Uniblocks.CameraEventsSender>();
-			componentInParent.GetHoverAction<Uniblocks.VehicleHoverAction>().OnVehicleUse();
+			player.GetComponentInParent<Uniblocks.CameraEventsSender>().GetHoverAction<Uniblocks.VehicleHoverAction>().OnVehicleUse();
 			// Subtracting maxHp leaves hp at or below zero whatever it was: hp 70, maxHp 100 gives
 			// -30.
 			player.GetComponent<Health>().hp -= player.GetComponent<Health>().maxHp;
